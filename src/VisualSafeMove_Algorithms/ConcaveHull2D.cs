@@ -236,7 +236,7 @@ namespace VisualSafeMove2Algorithms
 
             // finally create the dest bitmap based on the calculated pixels.
             BitmapData destData = destinationImage.LockBits(new Rectangle(0, 0, destinationImage.Width, destinationImage.Height),
-                                       ImageLockMode.ReadOnly, destinationImage.PixelFormat);
+                                       ImageLockMode.WriteOnly, destinationImage.PixelFormat);
 
             Marshal.Copy(destPixelData, 0, destData.Scan0, destPixelData.Length);
 

@@ -28,6 +28,7 @@ namespace VisualSafeMove2Algorithms
 
         public ImageWorldTransform(IEnumerable<GeometryPathGroup> geometryPathGroups, double desiredScaleFactor, int maxImageSize, int buffer = 0)
         {
+            halfBuffer = buffer / 2;
             var bBox = CalculateBoundingBox(geometryPathGroups);
             CalculateScaleFactor(bBox.max.x, bBox.min.x, bBox.max.y, bBox.min.y, desiredScaleFactor, maxImageSize, buffer);
         }

@@ -62,6 +62,7 @@ namespace VisualSafeMove2Algorithms
       pen.Width = (float)Math.Max(1, (int)transform.Scale(lozenge.Radius + pathBuffer));
 
       var points2 = transform.Transform(polygon.Points);
+      graphics.DrawPolygon(pen, points2);
       graphics.FillPolygon(Brushes.Red, points2);
     }
 

@@ -1,0 +1,8 @@
+namespace VisualSafeMove2Common
+{
+    public enum ValidationStatus
+    {
+        Valid,
+        Invalid
+    }
+}
