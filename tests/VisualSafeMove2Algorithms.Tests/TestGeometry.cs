@@ -1,6 +1,5 @@
 using System.Linq;
 using ABB.Robotics.Math;
-using VisualSafeMove2Algorithms;
 using VisualSafeMove2Common;
 using VisualSafeMove2Common.Geometries;
 using VisualSafeMove2Common.Math;
