@@ -21,8 +21,9 @@ namespace VisualSafeMove2Algorithms
         /// <returns></returns>
         public static Polygon2D CreateConcaveHull(Bitmap image, ImageWorldTransform transform, double ramerDouglasPeuckerMaxReduction)
         {
-            var edgeImage = EdgeDetection(image);
-            var polygon = PolygonFromEdgeImage(edgeImage, transform);
+            Polygon2D polygon;
+            using (var edgeImage = EdgeDetection(image))
+                polygon = PolygonFromEdgeImage(edgeImage, transform);
             var reducedVertexCountPolygon = polygon.ReduceVertexCount_Radius(0.1);
             var reducedArea = reducedVertexCountPolygon.ReduceVertexcCount_Ramer_Douglas_Peucker(ramerDouglasPeuckerMaxReduction);
 

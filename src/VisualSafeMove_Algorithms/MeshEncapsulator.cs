@@ -19,8 +19,9 @@ namespace VisualSafeMove2Algorithms
             {
                 var buffer = 5;
                 var transform = new ImageWorldTransform(vertices, 2, 1000, 10000000, buffer); // The maximum size of the image is 10 million pixels
-                var pathImageBitmap = DrawMesh(vertices, triangleIndices, transform);
-                var concaveHull = ConcaveHull2D.CreateConcaveHull(pathImageBitmap, transform, 0.01);
+                Polygon2D concaveHull;
+                using (var pathImageBitmap = DrawMesh(vertices, triangleIndices, transform))
+                    concaveHull = ConcaveHull2D.CreateConcaveHull(pathImageBitmap, transform, 0.01);
                 Polygon2D chPolygon;
                 var isConcaveHullReduced = concaveHull.TryReduceVertexCount_MinimalAreaIncrease(maxVertices, out chPolygon, zoneValidator);
                 SimplePolygon2D cvp2D = ConvexHull2D.CalculateConvexHull2D(concaveHull.Points);
@@ -78,6 +79,7 @@ namespace VisualSafeMove2Algorithms
                     gfx.DrawPolygon(pen, trianglePoints);
                 }
             }
+            pen.Dispose();
 
             return image;
         }

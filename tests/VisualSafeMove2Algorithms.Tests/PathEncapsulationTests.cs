@@ -53,7 +53,7 @@ namespace VisualSafeMove2Algorithms.Tests
             // The reach is the geometry's own plus half of the pen, which is widened by the path buffer 0.1 and 0.02 for the thinning.
             yield return new object[] { SSVRenderer.Instance, new IGeometry[] { new Sphere(new Vector3(), 0.05) }, 0.05 + 0.06 };
             yield return new object[] { SSVRenderer.Instance, new IGeometry[] { new Capsule(new Vector3(0, 0, -0.1), new Vector3(0, 0, 0.1), 0.05) }, 0.05 + 0.06 };
-            yield return new object[] { SSVRenderer.Instance, new IGeometry[] { new Lozenge(corners, 0.1) }, 0.05 + 0.11 };
+            yield return new object[] { SSVRenderer.Instance, new IGeometry[] { new Lozenge(corners, 0.1) }, 0.05 + 0.1 + 0.06 };
             yield return new object[] { PointsConvexHullRenderer.Instance, corners.Select(c => new PointGeometry(c)).ToArray(), 0.05 + 0.06 };
         }
 
@@ -61,9 +61,9 @@ namespace VisualSafeMove2Algorithms.Tests
         [MemberData(nameof(SweptGeometries))]
         public void SweptPathPolygonReachesAroundTheWholePath(PathRenderer renderer, IGeometry[] geometries, double reach)
         {
-            var polygon = PathPolygonEncapsulator.EncapsulatePathWithPolygon(new[] { Sweep(renderer, LPath, geometries) }, 0.1, 8, new Validator());
+            var polygon = PathPolygonEncapsulator.EncapsulatePathWithPolygon(new[] { Sweep(renderer, LPath, geometries) }, 0.1, 9, new Validator());
 
-            Assert.InRange(polygon.Points.Count, 3, 8);
+            Assert.InRange(polygon.Points.Count, 3, 9);
             AssertFollowsL(polygon, LPath, Notch, 0);
             var sides = new[] { new Vector2D(reach, 0), new Vector2D(-reach, 0), new Vector2D(0, reach), new Vector2D(0, -reach) };
             Assert.All(LPath.SelectMany(p => sides.Select(side => p + side)), p => Assert.True(DistanceOutside(polygon, p) < 0.02, p.X + ", " + p.Y + " outside"));

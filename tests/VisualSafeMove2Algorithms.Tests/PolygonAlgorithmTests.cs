@@ -44,6 +44,7 @@ namespace VisualSafeMove2Algorithms.Tests
             var kept = byRadius.Points;
             Assert.All(kept, (p, i) => Assert.True((kept[(i + 1) % kept.Count] - p).Length >= 0.2));
             Assert.All(circle.Points, p => Assert.True(byRadius.Points.Min(q => (q - p).Length) < 0.2));
+            Assert.Equal(Square, new Polygon2D(Square).ReduceVertexCount_Radius(0.5).Points);
 
             var noisySquare = new Polygon2D(new[] { new Vector2D(0, 0), new Vector2D(0.5, 0.01), new Vector2D(1, 0), new Vector2D(1.01, 0.5), new Vector2D(1, 1), new Vector2D(0.5, 1.01), new Vector2D(0, 1) });
             Assert.Equal(Square, noisySquare.ReduceVertexcCount_Ramer_Douglas_Peucker(0.05).Points);

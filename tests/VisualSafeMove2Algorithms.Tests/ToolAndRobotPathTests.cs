@@ -15,6 +15,7 @@ namespace VisualSafeMove2Algorithms.Tests
             var points = PointToolEncapsulator.EncapsulateTool(cloud, 3).ToArray();
 
             Assert.Equal(3, points.Length);
+            Assert.Equal(3, points.Distinct().Count());
             Assert.Equal(cloud[1], points[0]);
             Assert.All(points, p => Assert.Contains(p, cloud));
         }

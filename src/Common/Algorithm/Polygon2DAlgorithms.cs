@@ -53,7 +53,7 @@ namespace VisualSafeMove2Algorithms
       List<Vector2D> reducedPoints = new List<Vector2D>(polygon.Points.Count / 2);
 
       int head = polygon.Points.Count;
-      for (int tail = 0; tail < head; tail++)
+      for (int tail = 0; tail < head;)
       {
         Vector2D pointA = polygon.Points[tail];
         reducedPoints.Add(pointA);

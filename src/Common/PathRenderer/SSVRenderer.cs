@@ -59,11 +59,12 @@ namespace VisualSafeMove2Algorithms
       SimplePolygon2D polygon = ConvexHull2D.CalculateConvexHull2D(points);
 
       var pen = DefaultPen;
-      pen.Width = (float)Math.Max(1, (int)transform.Scale(lozenge.Radius + pathBuffer));
+      pen.Width = (float)Math.Max(1, (int)transform.Scale((2 * lozenge.Radius) + pathBuffer));
 
       var points2 = transform.Transform(polygon.Points);
       graphics.DrawPolygon(pen, points2);
       graphics.FillPolygon(Brushes.Red, points2);
+      pen.Dispose();
     }
 
     private static void SweepCapsule(Capsule capsule, Graphics graphics, ABB.Robotics.Math.Matrix4 curMatrix, ABB.Robotics.Math.Matrix4 nextMatrix, ImageWorldTransform transform, double pathBuffer)
@@ -92,6 +93,7 @@ namespace VisualSafeMove2Algorithms
 
       graphics.DrawPolygon(pen, points2);
       graphics.FillPolygon(Brushes.Red, points2);
+      pen.Dispose();
     }
 
     private static void SweepSphere(Sphere sphere, Graphics graphics, ABB.Robotics.Math.Matrix4 curMatrix, ABB.Robotics.Math.Matrix4 nextMatrix, ImageWorldTransform transform, double pathBuffer)
@@ -109,6 +111,7 @@ namespace VisualSafeMove2Algorithms
       });
 
       graphics.DrawLine(pen, points[0], points[1]);
+      pen.Dispose();
     }
   }
 }

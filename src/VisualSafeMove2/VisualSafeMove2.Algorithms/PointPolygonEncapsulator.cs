@@ -100,7 +100,8 @@ namespace VisualSafeMove2Algorithms
             //Increase the buffer to compensate for the default reductions
             pathBuffer += ramerDouglasPeuckerMaxReduction * 2;
             ImageWorldTransform transform = new ImageWorldTransform(geometryPathGroups, 1000d, 10000000, 50 + (int)(pathBuffer * 1000d));
-            return ConcaveHull2D.CreateConcaveHull(DrawPath(geometryPathGroups, pathBuffer, transform), transform, ramerDouglasPeuckerMaxReduction);
+            using (Bitmap image = DrawPath(geometryPathGroups, pathBuffer, transform))
+                return ConcaveHull2D.CreateConcaveHull(image, transform, ramerDouglasPeuckerMaxReduction);
         }
 
         private static Bitmap DrawPath(IEnumerable<GeometryPathGroup> geometryPaths, double pathBuffer, ImageWorldTransform transform)

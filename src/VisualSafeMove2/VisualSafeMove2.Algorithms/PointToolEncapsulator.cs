@@ -60,7 +60,7 @@ namespace VisualSafeMove2Algorithms
                         fitness = vector.Length();
                     }
 
-                    if (fitness > maxFitness)
+                    if (fitness > maxFitness && !vertices.Contains(verticesUnused[j]))
                     {
                         maxFitness = fitness;
                         maxFitnessIndex = j;

@@ -49,6 +49,7 @@ namespace VisualSafeMove2Algorithms
 
                 graphics.FillPolygon(Brushes.Red, transformedPolygon);
                 graphics.DrawPolygon(pen, transformedPolygon);
+                pen.Dispose();
             }
         }
     }
