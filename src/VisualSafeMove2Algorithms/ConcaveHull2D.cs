@@ -62,7 +62,7 @@ namespace VisualSafeMove2Algorithms
             int sIdx = 0;
             int idx = 0;
             int offset = 3;
-            int blueColorOffset = 2;
+            int redColorOffset = 2;
 
             // First find an edge pixel
             for (int yIdx = 0; yIdx < height; yIdx++)
@@ -72,7 +72,7 @@ namespace VisualSafeMove2Algorithms
                 {
                     int pixelOffset = sIdx + idx;
                     // B, G, R
-                    if (sourcePixelData[pixelOffset + blueColorOffset] != 0)
+                    if (sourcePixelData[pixelOffset + redColorOffset] != 0)
                     {
                         foundStartPoint = true;
                         startPointX = xIdx;
@@ -119,7 +119,7 @@ namespace VisualSafeMove2Algorithms
                         if (newX < 0 || newX >= width || newY < 0 || newY >= height || visited.Contains(idxChecked)) continue;
                         var searchStartIdx = newY * sourceData.Stride + newX * offset;
                         // B, G, R
-                        if (sourcePixelData[searchStartIdx + blueColorOffset] != 0)
+                        if (sourcePixelData[searchStartIdx + redColorOffset] != 0)
                         {
                             foundNext = true;
                             nextX = newX;
@@ -189,7 +189,7 @@ namespace VisualSafeMove2Algorithms
             int yOffset = 0;
             int xOffset = 0;
             int offset = 3;
-            int blueColorOffset = 2;
+            int redColorOffset = 2;
 
             // Go through all the points that horizontal lines hit and determine where the edges are on the y-axis
             for (var i = 0; i < height; i++)
@@ -200,10 +200,10 @@ namespace VisualSafeMove2Algorithms
                 {
                     var idx = yOffset + xOffset;
                     // B, G, R
-                    var pixelColor = sourcePixelData[idx + blueColorOffset];
+                    var pixelColor = sourcePixelData[idx + redColorOffset];
                     if (currentColor != pixelColor || (j == width - 1 && pixelColor != 0))
                     {
-                        destPixelData[idx + blueColorOffset] = 255;
+                        destPixelData[idx + redColorOffset] = 255;
                         currentColor = pixelColor;
                     }
 
@@ -224,10 +224,10 @@ namespace VisualSafeMove2Algorithms
                 {
                     var idx = yOffset + xOffset;
                     // B, G, R
-                    var pixelColor = sourcePixelData[idx + blueColorOffset];
+                    var pixelColor = sourcePixelData[idx + redColorOffset];
                     if (currentColor != pixelColor || (i == height - 1 && pixelColor != 0))
                     {
-                        destPixelData[idx + blueColorOffset] = 255;
+                        destPixelData[idx + redColorOffset] = 255;
                         currentColor = pixelColor;
                     }
                     yOffset += sourceData.Stride;

@@ -8,27 +8,27 @@ namespace VisualSafeMove2Algorithms
     {
         public static ConvexPolygon2D CalculateConvexHull2D(IEnumerable<Vector2D> points)
         {
-            var points_ = new List<Vector2D>(points);
-            int numberOfPoints = points_.Count;
+            var sortedPoints = new List<Vector2D>(points);
+            int numberOfPoints = sortedPoints.Count;
             int k = 0;
             var hull = new Vector2D[numberOfPoints * 2];
 
-            points_.Sort(new LexicograpicalComparer());
+            sortedPoints.Sort(new LexicographicalComparer());
 
             // Build lower hull
             for (int i = 0; i < numberOfPoints; i++)
             {
-                while (k >= 2 && Cross(hull[k - 2], hull[k - 1], points_[i]) <= 0)
+                while (k >= 2 && Cross(hull[k - 2], hull[k - 1], sortedPoints[i]) <= 0)
                     k--;
-                hull[k++] = points_[i];
+                hull[k++] = sortedPoints[i];
             }
 
             // Build upper hull
             for (int i = numberOfPoints - 2, t = k + 1; i >= 0; i--)
             {
-                while (k >= t && Cross(hull[k - 2], hull[k - 1], points_[i]) <= 0)
+                while (k >= t && Cross(hull[k - 2], hull[k - 1], sortedPoints[i]) <= 0)
                     k--;
-                hull[k++] = points_[i];
+                hull[k++] = sortedPoints[i];
             }
 
             return new ConvexPolygon2D(new List<Vector2D>(hull.Take(k - 1)));
@@ -42,7 +42,7 @@ namespace VisualSafeMove2Algorithms
             return oa.Cross(ob);
         }
 
-        private class LexicograpicalComparer : IComparer<Vector2D>
+        private class LexicographicalComparer : IComparer<Vector2D>
         {
             public int Compare(Vector2D x, Vector2D y)
             {

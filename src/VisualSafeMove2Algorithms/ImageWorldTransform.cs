@@ -96,8 +96,8 @@ namespace VisualSafeMove2Algorithms
             var diffX = maxX - minX;
             var diffY = maxY - minY;
 
-            var quota = diffX / diffY;
-            var maxScaleFactor = Math.Sqrt(maxImageSize * quota) / (maxX - minX);
+            var aspectRatio = diffX / diffY;
+            var maxScaleFactor = Math.Sqrt(maxImageSize * aspectRatio) / (maxX - minX);
 
             scaleFactor = Math.Min(desiredScaleFactor, maxScaleFactor);
 

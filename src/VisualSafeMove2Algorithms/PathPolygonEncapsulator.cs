@@ -104,13 +104,13 @@ namespace VisualSafeMove2Algorithms
                 return ConcaveHull2D.CreateConcaveHull(image, transform, ramerDouglasPeuckerMaxReduction);
         }
 
-        private static Bitmap DrawPath(IEnumerable<GeometryPathGroup> geometryPaths, double pathBuffer, ImageWorldTransform transform)
+        private static Bitmap DrawPath(IEnumerable<GeometryPathGroup> geometryPathGroups, double pathBuffer, ImageWorldTransform transform)
         {
             Bitmap image = new Bitmap(transform.ImageWidth, transform.ImageHeight, PixelFormat.Format24bppRgb);
             using (var graphics = Graphics.FromImage(image))
             {
-                foreach (GeometryPathGroup geometryPage in geometryPaths)
-                    geometryPage.Renderer.RenderPath(transform, graphics, geometryPage, pathBuffer);
+                foreach (GeometryPathGroup geometryPathGroup in geometryPathGroups)
+                    geometryPathGroup.Renderer.RenderPath(transform, graphics, geometryPathGroup, pathBuffer);
             }
 
             return image;

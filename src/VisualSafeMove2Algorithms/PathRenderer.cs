@@ -16,6 +16,6 @@ namespace VisualSafeMove2Algorithms
                 return pen;
             }
         }
-        public abstract void RenderPath(ImageWorldTransform transform, Graphics graphics, GeometryPathGroup geometryPath, double pathBuffer);
+        public abstract void RenderPath(ImageWorldTransform transform, Graphics graphics, GeometryPathGroup geometryPathGroup, double pathBuffer);
     }
 }

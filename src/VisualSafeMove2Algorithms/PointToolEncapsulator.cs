@@ -30,7 +30,7 @@ namespace VisualSafeMove2Algorithms
                 double maxFitness = double.MinValue;
                 int maxFitnessIndex = 0;
                 Vector3 rotationLineBest = new Vector3();
-                Vector3 vertexbest = new Vector3();
+                Vector3 vertexBest = new Vector3();
                 for (int j = 0; j < index; j++)
                 {
                     Vector3 rotationLineStart = rotationLine.Start;
@@ -65,12 +65,12 @@ namespace VisualSafeMove2Algorithms
                         maxFitness = fitness;
                         maxFitnessIndex = j;
                         rotationLineBest = vector;
-                        vertexbest = verticesUnused[j].Point;
+                        vertexBest = verticesUnused[j].Point;
                     }
                 }
 
                 rotationLineBest.Normalize();
-                rotationLines.Enqueue(new RotationLine { Direction = rotationLineBest, Start = vertexbest });
+                rotationLines.Enqueue(new RotationLine { Direction = rotationLineBest, Start = vertexBest });
                 last = verticesUnused[maxFitnessIndex];
                 vertices.Add(last);
 
@@ -109,7 +109,7 @@ namespace VisualSafeMove2Algorithms
         private struct ExtremePointDistance
         {
             public int Index { get; set; }
-            public double distance { get; set; }
+            public double Distance { get; set; }
         }
     }
 }

@@ -86,10 +86,10 @@ namespace VisualSafeMove2Algorithms
       List<Vector2D> head = polygon.Points.Take(splitIndex + 1).ToList();
       List<Vector2D> tail = polygon.Points.Skip(splitIndex).ToList();
 
-      double nextEspilonHead;
+      double nextEpsilonHead;
       double nextEpsilonTail;
 
-      var reducedHead = ReduceVertexcCount_Ramer_Douglas_Peucker(head, epsilon, out nextEspilonHead);
+      var reducedHead = ReduceVertexcCount_Ramer_Douglas_Peucker(head, epsilon, out nextEpsilonHead);
       tail = ReduceVertexcCount_Ramer_Douglas_Peucker(tail, epsilon, out nextEpsilonTail);
 
       reducedHead.AddRange(tail.Skip(1));

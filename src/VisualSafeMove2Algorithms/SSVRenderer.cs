@@ -61,9 +61,9 @@ namespace VisualSafeMove2Algorithms
       var pen = DefaultPen;
       pen.Width = (float)Math.Max(1, (int)transform.Scale((2 * lozenge.Radius) + pathBuffer));
 
-      var points2 = transform.Transform(polygon.Points);
-      graphics.DrawPolygon(pen, points2);
-      graphics.FillPolygon(Brushes.Red, points2);
+      var transformedPoints = transform.Transform(polygon.Points);
+      graphics.DrawPolygon(pen, transformedPoints);
+      graphics.FillPolygon(Brushes.Red, transformedPoints);
       pen.Dispose();
     }
 
@@ -89,10 +89,10 @@ namespace VisualSafeMove2Algorithms
         new Vector2D(p2Next.x, p2Next.y),
       };
 
-      var points2 = transform.Transform(points);
+      var transformedPoints = transform.Transform(points);
 
-      graphics.DrawPolygon(pen, points2);
-      graphics.FillPolygon(Brushes.Red, points2);
+      graphics.DrawPolygon(pen, transformedPoints);
+      graphics.FillPolygon(Brushes.Red, transformedPoints);
       pen.Dispose();
     }
 
