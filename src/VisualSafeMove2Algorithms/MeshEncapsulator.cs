@@ -26,7 +26,7 @@ namespace VisualSafeMove2Algorithms
                 var isConcaveHullReduced = concaveHull.TryReduceVertexCount_MinimalAreaIncrease(maxVertices, out chPolygon, zoneValidator);
                 SimplePolygon2D cvp2D = ConvexHull2D.CalculateConvexHull2D(concaveHull.Points);
                 Polygon2D reducedHull;
-                ((Polygon2D)cvp2D).TryReduceVertexCount_MinimalAreaIncrease(maxVertices, out reducedHull, zoneValidator);
+                cvp2D.TryReduceVertexCount_MinimalAreaIncrease(maxVertices, out reducedHull, zoneValidator);
                 var convexHull = new SimplePolygon2D(reducedHull);
 
                 // If said that the concavehull is selfintersecting this means something went wrong during the polygon reduction

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
@@ -20,13 +19,10 @@ namespace VisualSafeMove2Algorithms
             if (!geometryPathGroups.All(p => p.GeometryPaths.All(g => g.Poses.Length == numPoses))) throw new AlgorithmException("All geometry paths must contain the same number of poses");
             try
             {
-                Stopwatch sw = new Stopwatch();
-                sw.Start();
                 Polygon2D hull = ConvexHull2D.CalculateConvexHull2D(EncapsulatePathWithPolygon(geometryPathGroups, pathBuffer, 0.01).Points);
                 if (!hull.TryReduceVertexCount_MinimalAreaIncrease(maxVertices, out Polygon2D reducedHull, zoneValidator))
                     throw new AlgorithmException($"Unable to reduce the convex hull to only contain {maxVertices} vertices");
                 polygon = new SimplePolygon2D(reducedHull);
-                sw.Stop();
             }
             catch (ArgumentException e)
             {
@@ -52,8 +48,6 @@ namespace VisualSafeMove2Algorithms
             if (!geometryPathGroups.All(p => p.GeometryPaths.All(g => g.Poses.Length == numPoses))) throw new AlgorithmException("All geometry paths must contain the same number of poses");
             try
             {
-                Stopwatch sw = new Stopwatch();
-                sw.Start();
                 double acceptedLoss = 0.01;
 
                 Polygon2D concaveHull = EncapsulatePathWithPolygon(geometryPathGroups, pathBuffer, acceptedLoss);
@@ -76,7 +70,6 @@ namespace VisualSafeMove2Algorithms
                     }
                 }
 
-                sw.Stop();
                 if (polygon.Points.Count > maxVertices)
                     throw new AlgorithmException($"Unable to create a polygon that encapsulates the given path with only {maxVertices} vertices");
             }

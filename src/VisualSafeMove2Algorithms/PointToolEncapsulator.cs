@@ -33,9 +33,7 @@ namespace VisualSafeMove2Algorithms
                 Vector3 vertexBest = new Vector3();
                 for (int j = 0; j < index; j++)
                 {
-                    Vector3 rotationLineStart = rotationLine.Start;
-                    Vector3 rotationLineDirection = rotationLine.Direction;
-                    Vector3 vector = rotationLineStart + rotationLineDirection * rotationLineDirection.Dot(verticesUnused[j].Point - rotationLine.Start) - verticesUnused[j].Point;
+                    Vector3 vector = rotationLine.Start + rotationLine.Direction * rotationLine.Direction.Dot(verticesUnused[j].Point - rotationLine.Start) - verticesUnused[j].Point;
                     if (last != null)
                     {
                         last.Distances.Add(vector.Length());

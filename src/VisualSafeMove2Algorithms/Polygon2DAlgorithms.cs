@@ -327,8 +327,6 @@ namespace VisualSafeMove2Algorithms
     private static EdgeRemovalCost CalculateEdgeRemovalCost(List<Vector2D> points, Edge edge, double baseCost = 0)
     {
       // extended edge will contain this edge and the previous and next edge
-      int numPoints = points.Count;
-
       int prevStartIndex = edge.PrevEdge.StartVertexIndex;
       int startIndex = edge.StartVertexIndex;
       int endIndex = edge.EndVertexIndex;
@@ -419,19 +417,13 @@ namespace VisualSafeMove2Algorithms
       double v1l = v1.Length;
       double v2l = v2.Length;
 
-      double v1l1 = v1.Length;
-      double v2l1 = v2.Length;
-
       double cosTheta = v1 * v2 / (v1l * v2l);
-      double theta = Math.Acos(cosTheta);
 
       return Math.Pow(Math.E, 1 + cosTheta) * (v1l * v2l);
     }
 
     private static bool IsLineIntersectingPolygon(List<Vector2D> points, Edge edge, Vector2D p1, Vector2D p2, int excludeIndex1, int excludeIndex2)
     {
-      Vector2D lineDirection = p2 - p1;
-
       Edge next = edge.NextEdge;
 
       Edge temp = next;

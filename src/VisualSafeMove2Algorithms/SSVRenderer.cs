@@ -59,7 +59,7 @@ namespace VisualSafeMove2Algorithms
       SimplePolygon2D polygon = ConvexHull2D.CalculateConvexHull2D(points);
 
       var pen = DefaultPen;
-      pen.Width = (float)Math.Max(1, (int)transform.Scale((2 * lozenge.Radius) + pathBuffer));
+      pen.Width = Math.Max(1, (int)transform.Scale((2 * lozenge.Radius) + pathBuffer));
 
       var transformedPoints = transform.Transform(polygon.Points);
       graphics.DrawPolygon(pen, transformedPoints);
@@ -70,7 +70,7 @@ namespace VisualSafeMove2Algorithms
     private static void SweepCapsule(Capsule capsule, Graphics graphics, ABB.Robotics.Math.Matrix4 curMatrix, ABB.Robotics.Math.Matrix4 nextMatrix, ImageWorldTransform transform, double pathBuffer)
     {
       var pen = DefaultPen;
-      pen.Width = (float)Math.Max(1, (int)transform.Scale((2 * capsule.Radius) + pathBuffer));
+      pen.Width = Math.Max(1, (int)transform.Scale((2 * capsule.Radius) + pathBuffer));
 
       // Rendering a Capsule is nearly impossible,
       // and would take lots of effort for the 1px,
@@ -99,7 +99,7 @@ namespace VisualSafeMove2Algorithms
     private static void SweepSphere(Sphere sphere, Graphics graphics, ABB.Robotics.Math.Matrix4 curMatrix, ABB.Robotics.Math.Matrix4 nextMatrix, ImageWorldTransform transform, double pathBuffer)
     {
       var pen = DefaultPen;
-      pen.Width = (float)Math.Max(1, (int)transform.Scale((2 * sphere.Radius) + pathBuffer));
+      pen.Width = Math.Max(1, (int)transform.Scale((2 * sphere.Radius) + pathBuffer));
 
       var point1 = curMatrix.MultiplyPoint(sphere.Center);
       var point2 = nextMatrix.MultiplyPoint(sphere.Center);
